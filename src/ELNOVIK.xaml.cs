@@ -31,6 +31,7 @@ namespace WPFExcelReport
             }
         }
         DataRow dwUI;
+        DatePicker dateChooser;
 
         private ELNOVIKReport m_rpt;
 
