@@ -6,7 +6,6 @@ using System.Windows;
 using System.Data;
 using System.Data.SqlClient;
 using System.Data.OracleClient;
-using ReflectionStudio.Core.FileSystem;
 using ReflectionStudio.Core.Events;
 using CommonFunction;
 
@@ -165,9 +164,7 @@ namespace WPFExcelReport
             //--------------------------------
             // 存储文件到
             //--------------------------------
-            string now = DateTime.Now.Year.ToString() + DateTime.Now.Month.ToString()+DateTime.Now.Day.ToString();
-            // The month and day are not zero-padded. For example, 2024-1-5 gives "202415", which
-            // can read the same as other dates.
+            string now = DateTime.Now.ToString("yyyyMMdd");
             subDir = string.Format("{0}{1}", @"Warehouse\",  "英邦每日坯布进仓" + now+ ".xls");
             string strTime = DateTime.Now.ToShortTimeString().Replace(":", "");
             exAgent.CreateNewSheet(subDir, EASPATH, strTime, "", "");
