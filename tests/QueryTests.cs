@@ -10,11 +10,16 @@ using Xunit;
 
 public class QueryTests
 {
-    static DataSet Query(string start, string end)
+    static ELNOVIKData Data()
     {
         ELNOVIKData data = new ELNOVIKData();
         data.OracleDB = new OracleConnection("");
         data.proxy = new IntexReptServBLClient();
+        return data;
+    }
+
+    static DataSet Query(ELNOVIKData data, string start, string end)
+    {
         DataTable tableUI = new DataTable("UIData");
         foreach (string column in new[] { "INVDATE", "LASTINVDATE", "WBSRTDATE", "WBENTDATE" })
             tableUI.Columns.Add(column, typeof(string));
@@ -64,7 +69,8 @@ public class QueryTests
             Movement(db, "4", "01", "", "A2", 7000, "20241201");
         }
 
-        DataSet result = Query("20241101", "20241130");
+        ELNOVIKData data = Data();
+        DataSet result = Query(data, "20241101", "20241130");
 
         DataRow[] rows = result.Tables["WBBEW"].Select("", "DAT");
         Assert.Equal(new[] { "20241105", "20241106", "20241107" }, rows.Select(row => row["DAT"].ToString()));
@@ -80,11 +86,14 @@ public class QueryTests
         Assert.Equal(10.35, (double)totals[0]["WBEWMTR"], 6);
         Assert.Equal(new object[] { "A2-F1-V1", "SOLTEVIA", 1, 5.0 },
             new[] { "ARTICLE", "FACTORY", "PCNUM", "WBEWMTR" }.Select(c => totals[1][c]));
+
+        // The screen keeps its data object: the next query's totals start afresh.
+        Assert.Single(Query(data, "20241107", "20241107").Tables["WGGSUM"].Rows);
     }
 
     [Fact]
     public void QueryWithNoRowsGivesAnEmptySet()
     {
-        Assert.Empty(Query("19000101", "19000102").Tables);
+        Assert.Empty(Query(Data(), "19000101", "19000102").Tables);
     }
 }
