@@ -10,12 +10,14 @@ namespace CommonFunction
 {
     public class IntexReptServBLClient
     {
+        public static readonly string ConnectionString = Environment.GetEnvironmentVariable("REPORT_DB")
+            ?? "Host=localhost;Username=intex;Password=intex;Database=intex";
+
         public DataSet GetDataSet(string sql)
         {
             DataSet result = new DataSet();
             DataTable table = new DataTable();
-            using (NpgsqlConnection connection = new NpgsqlConnection(Environment.GetEnvironmentVariable("REPORT_DB")
-                ?? "Host=localhost;Username=intex;Password=intex;Database=intex"))
+            using (NpgsqlConnection connection = new NpgsqlConnection(ConnectionString))
             {
                 new NpgsqlDataAdapter(sql, connection).Fill(table);
             }

@@ -1,4 +1,3 @@
-using System;
 using System.Data;
 using System.Data.OracleClient;
 using System.Linq;
@@ -54,8 +53,7 @@ public class QueryTests
     [Fact]
     public void QueryReadsBothBranchesInTheRangeDecodedAndTotalled()
     {
-        using (NpgsqlConnection db = new NpgsqlConnection(Environment.GetEnvironmentVariable("REPORT_DB")
-            ?? "Host=localhost;Username=intex;Password=intex;Database=intex"))
+        using (NpgsqlConnection db = new NpgsqlConnection(IntexReptServBLClient.ConnectionString))
         {
             db.Open();
             new NpgsqlCommand("TRUNCATE WBBEW, WBBST, ABFOLGE, LIEFDAT, WTGEW", db).ExecuteNonQuery();
