@@ -46,6 +46,8 @@ namespace WPFExcelReport
         public ELNOVIKData(Dictionary<string, object> DicGlobalPara)
             : base(DicGlobalPara)
         {
+            BuildTrisList();
+            tbWGSummary = new ELNOVIKData().tbWGSummary;
         }
 
 
@@ -324,6 +326,7 @@ namespace WPFExcelReport
             catch (Exception e)
             {
                 Tracer.Error(e.StackTrace, e);
+                throw;
             }
             return setResult;
             

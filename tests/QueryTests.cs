@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Data;
 using System.Data.OracleClient;
 using System.Linq;
@@ -87,6 +88,11 @@ public class QueryTests
 
         // The screen keeps its data object: the next query's totals start afresh.
         Assert.Single(Query(data, "20241107", "20241107").Tables["WGGSUM"].Rows);
+
+        // A data object made with the host's parameters, as a report makes it, filters and totals alike.
+        DataSet reportResult = Query(new ELNOVIKData(new Dictionary<string, object>()) { OracleDB = data.OracleDB, proxy = data.proxy },
+            "20241101", "20241130");
+        Assert.Equal(new[] { 3, 2 }, new[] { "WBBEW", "WGGSUM" }.Select(table => reportResult.Tables[table].Rows.Count));
     }
 
     [Fact]
