@@ -17,7 +17,7 @@ namespace WPFExcelReport
 {
     /// <summary>
     /// Turns one date range of warehouse stock movements into per-row detail (table WBBEW) and a
-    /// per article, part and factory total (table WGSUM) for the grids and the workbook.
+    /// per article, part and factory total (table WGGSUM) for the grids and the workbook.
     /// </summary>
     public class ELNOVIKData : BaseFunction
     {
@@ -122,7 +122,7 @@ namespace WPFExcelReport
         }
 
 
-        public DataSet GetRawData(DataRow dwABPOS)
+        public DataSet GetRawData(DataRow dwUI)
         {
             DataSet setResult = new DataSet();
             DataSet setWBBST = new DataSet();
@@ -134,8 +134,8 @@ namespace WPFExcelReport
             // The dates must be yyyyMMdd strings. They are compared as text against WBEWBUCHDAT,
             // so a wrong length or a missing leading zero changes which rows match. Doubling each
             // single quote keeps the value inside its SQL literal.
-            string Start = dwABPOS["WBSRTDATE"].ToString().Trim().Replace("'", "''");
-            string End = dwABPOS["WBENTDATE"].ToString().Trim().Replace("'", "''");
+            string Start = dwUI["WBSRTDATE"].ToString().Trim().Replace("'", "''");
+            string End = dwUI["WBENTDATE"].ToString().Trim().Replace("'", "''");
 
             try
             {
@@ -213,8 +213,8 @@ namespace WPFExcelReport
                     SetDefault(tbWBBEW);
 
 
-                    string semiFinishedCode = "";
-                    string semiFinishedValue = "";
+                    string columnName = "";
+                    string decodedValue = "";
                     string ARTICLE = "";
                     List<DataRow> dltRows = new List<DataRow>();
                     string WBBDPART = "";
@@ -227,23 +227,23 @@ namespace WPFExcelReport
                         // The text columns arrive as ISO-8859-1 strings whose bytes are really
                         // GB2312. Re-reading the same bytes as GB2312 restores the Chinese text
                         // before grouping, so rows only group as equal once they are decoded.
-                        semiFinishedCode = "ARTICLE";
-                        byte[] from = System.Text.Encoding.GetEncoding("ISO-8859-1").GetBytes(dwWBBEW[semiFinishedCode].ToString().Trim());
-                        semiFinishedValue = System.Text.Encoding.GetEncoding("gb2312").GetString(from);
+                        columnName = "ARTICLE";
+                        byte[] from = System.Text.Encoding.GetEncoding("ISO-8859-1").GetBytes(dwWBBEW[columnName].ToString().Trim());
+                        decodedValue = System.Text.Encoding.GetEncoding("gb2312").GetString(from);
 
-                        dwWBBEW[semiFinishedCode] = semiFinishedValue;
+                        dwWBBEW[columnName] = decodedValue;
 
-                        semiFinishedCode = "WBBDPART";
-                        from = System.Text.Encoding.GetEncoding("ISO-8859-1").GetBytes(dwWBBEW[semiFinishedCode].ToString().Trim());
-                        semiFinishedValue = System.Text.Encoding.GetEncoding("gb2312").GetString(from);
+                        columnName = "WBBDPART";
+                        from = System.Text.Encoding.GetEncoding("ISO-8859-1").GetBytes(dwWBBEW[columnName].ToString().Trim());
+                        decodedValue = System.Text.Encoding.GetEncoding("gb2312").GetString(from);
 
-                        dwWBBEW[semiFinishedCode] = semiFinishedValue;
+                        dwWBBEW[columnName] = decodedValue;
 
-                        semiFinishedCode = "FACTORY";
-                        from = System.Text.Encoding.GetEncoding("ISO-8859-1").GetBytes(dwWBBEW[semiFinishedCode].ToString().Trim());
-                        semiFinishedValue = System.Text.Encoding.GetEncoding("gb2312").GetString(from);
+                        columnName = "FACTORY";
+                        from = System.Text.Encoding.GetEncoding("ISO-8859-1").GetBytes(dwWBBEW[columnName].ToString().Trim());
+                        decodedValue = System.Text.Encoding.GetEncoding("gb2312").GetString(from);
 
-                        dwWBBEW[semiFinishedCode] = semiFinishedValue;
+                        dwWBBEW[columnName] = decodedValue;
                         // Rows that fail the filter are only collected here. Deleting them inside
                         // the foreach would change the Rows collection while it is being
                         // enumerated.
@@ -289,9 +289,8 @@ namespace WPFExcelReport
                     }
 
                     //删除记录
-                    foreach (DataRow dwRow in dltRows)
+                    foreach (DataRow dwWBBEW in dltRows)
                     {
-                        DataRow dwWBBEW = dwRow;
                         dwWBBEW.Delete();
                     }
                     // AcceptChanges removes the rows marked deleted, so the detail grid and the
