@@ -53,7 +53,7 @@ namespace WPFExcelReport
         /// Writes the summary rows starting at row xStart and the raw rows starting at row 505. A
         /// summary with more than about 500 rows would run into the raw block.
         /// </summary>
-        public void FillInExcelData(ArrayList columns, DataSet setSoruce, int xStart = 2, int yStart = 1)
+        public void FillInExcelData(ArrayList columns, DataSet setSource, int xStart = 2, int yStart = 1)
         {
 
             try
@@ -61,13 +61,11 @@ namespace WPFExcelReport
                 int xval = xStart;
                 int yval = yStart;
                 
-                DataTable dtSumData = setSoruce.Tables["WGGSUM"];
-                DataRow dwSumData = null;
+                DataTable dtSumData = setSource.Tables["WGGSUM"];
                 
                 //填入库存总值
-                foreach (DataRow row in dtSumData.Rows)
+                foreach (DataRow dwSumData in dtSumData.Rows)
                 {
-                    dwSumData = row;
                     yval = yStart;
                     foreach (DataColumn dwColumn in dtSumData.Columns)
                     {
@@ -83,11 +81,9 @@ namespace WPFExcelReport
                 yStart = 1;
 
                 //填入原始数据
-                DataTable dtRawData = setSoruce.Tables["WBBEW"];
-                DataRow dwRawData = null;
-                foreach (DataRow row in dtRawData.Rows)
+                DataTable dtRawData = setSource.Tables["WBBEW"];
+                foreach (DataRow dwRawData in dtRawData.Rows)
                 {
-                    dwRawData = row;
                     yval = yStart;
                     foreach (string col in columns)
                     {
@@ -151,8 +147,8 @@ namespace WPFExcelReport
 
         public override void WriteExcelReport(string fileType)
         {
-            string subDir = "";
-            string EASPATH = "ELNOVIK";            
+            string fileName = "";
+            string reportSheetName = "ELNOVIK";            
 
             strExcelFile = "ZENVAREL\\ZENVARELInventory.xls";
             string strSourceFile = @"C:\intex.w\Report\" + strExcelFile;
@@ -165,9 +161,9 @@ namespace WPFExcelReport
             // 存储文件到
             //--------------------------------
             string now = DateTime.Now.ToString("yyyyMMdd");
-            subDir = string.Format("{0}{1}", @"Warehouse\",  "英邦每日坯布进仓" + now+ ".xls");
+            fileName = string.Format("{0}{1}", @"Warehouse\",  "英邦每日坯布进仓" + now+ ".xls");
             string strTime = DateTime.Now.ToShortTimeString().Replace(":", "");
-            exAgent.CreateNewSheet(subDir, EASPATH, strTime, "", "");
+            exAgent.CreateNewSheet(fileName, reportSheetName, strTime, "", "");
  
  
             // The summary starts at row 5 and column 6. HideNullRows relies on this layout because
