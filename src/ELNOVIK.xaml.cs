@@ -110,18 +110,18 @@ namespace WPFExcelReport
                 setUI.Clear();
                 setUI.AcceptChanges();
 
-                string BYEAR = txtBYEAR.Text.ToString();
+                string BYEAR = txtBYEAR.Text;
                 // Right("00"+x, 2) pads to two digits, so "5" becomes "05". Any longer input keeps
                 // only its last two characters.
-                string BMONTH = m_Data.Right("00"+txtBMONTH.Text.ToString(), 2);
-                string BDAY = m_Data.Right("00"+txtBDAY.Text.ToString(), 2);
-                string EYEAR = txtEYEAR.Text.ToString();
-                string EMONTH = m_Data.Right("00"+txtEMONTH.Text.ToString(), 2);
-                string EDAY = m_Data.Right("00"+txtEDAY.Text.ToString(), 2);
+                string BMONTH = m_Data.Right("00"+txtBMONTH.Text, 2);
+                string BDAY = m_Data.Right("00"+txtBDAY.Text, 2);
+                string EYEAR = txtEYEAR.Text;
+                string EMONTH = m_Data.Right("00"+txtEMONTH.Text, 2);
+                string EDAY = m_Data.Right("00"+txtEDAY.Text, 2);
 
 
-                string Start = BYEAR + m_Data.Right("00" + BMONTH, 2) + m_Data.Right("00" + BDAY.ToString(), 2); ;
-                string End = EYEAR + m_Data.Right("00" + EMONTH, 2) + m_Data.Right("00" + EDAY.ToString(), 2); ;
+                string Start = BYEAR + m_Data.Right("00" + BMONTH, 2) + m_Data.Right("00" + BDAY, 2);
+                string End = EYEAR + m_Data.Right("00" + EMONTH, 2) + m_Data.Right("00" + EDAY, 2);
 
 
                 // dwUI is created in Window_Loaded. If a query is clicked before the control
@@ -135,7 +135,7 @@ namespace WPFExcelReport
                     setResult = m_Data.BuildWBBST(dwUI);
 
                     // Merging adds to setUI, which was cleared above, so the grids show only this
-                    // query's WBBEW and WGSUM tables.
+                    // query's WBBEW and WGGSUM tables.
                     setUI.Merge(setResult);
 
                     totalrecord = setUI.ABPOS.Rows.Count;
@@ -231,7 +231,7 @@ namespace WPFExcelReport
                 // Excel window stays hidden while the workbook is filled.
                 m_DataX = new ELNOVIKData(dicParamater);
 
-                Microsoft.Office.Interop.Excel._Application xlApp = (Microsoft.Office.Interop.Excel._Application)m_DataX.exAgent._app;
+                Microsoft.Office.Interop.Excel._Application xlApp = m_DataX.exAgent._app;
                 xlApp.Visible = false; //To be invisible   
                 m_DataX.OracleDB = OracleDB;
                 m_DataX.proxy = proxy;
@@ -242,7 +242,7 @@ namespace WPFExcelReport
                 // query has run yet, the tables are missing.
                 m_rpt.dsSource = setUI;
                 m_rpt.PrintType = PrintType;
-                m_rpt.exAgent = m_DataX.exAgent; ;
+                m_rpt.exAgent = m_DataX.exAgent;
                 m_rpt.WriteExcelReport("EXCEL");
             }
         }
